@@ -107,11 +107,13 @@ public class MenuMain : MonoBehaviour
                 if (GUI.Button(new Rect(sWidth / 2 - 97, sHeight * 0.5f, 194f, 61f), new GUIContent("Dark Mode " + count, "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
+                    mainMenuName = "Dark Mode";
                     count++;
                 }
                 if (GUI.Button(new Rect(sWidth / 2 + 97 + 40, sHeight * 0.5f, 194, 61), new GUIContent("Endless Mode", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
+                    mainMenuName = "Endless Mode";
                 }
 
                 if (GUI.Button(new Rect(sWidth / 2 - 194 - 137, sHeight * 0.7f, 194, 61), new GUIContent("Shop", "playHoverSound"), style))
@@ -130,6 +132,7 @@ public class MenuMain : MonoBehaviour
                 if (GUI.Button(new Rect(sWidth * 0.1f, sHeight * 0.9f, 194f, 61f), new GUIContent("Credits", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
+                    mainMenuName = "Credit";
                 }
                 if (GUI.Button(new Rect(sWidth * 0.8f, sHeight * 0.9f, 194f, 61f), new GUIContent("Exit", "playHoverSound"), style))
                 {

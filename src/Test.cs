@@ -363,7 +363,7 @@ public class Test : MonoBehaviour
         {
             Destroy(tile);
         }
-        tiles = new GameObject[0, 0];
+        tiles = new GameObject[Width, Height];
         foreach (GameObject part in treasures)
         {
             Destroy(part);
