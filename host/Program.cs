@@ -64,7 +64,7 @@ namespace Host
         {
             string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             float[] n = words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
-            Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            Vector2[] twoFingers = { new Vector2(Screen.width / 2f - 100, Screen.height / 2f), new Vector2(Screen.width / 2f + 100, Screen.height / 2f) };
             switch (words.Length == 0 ? "" : words[0])
             {
                 case "":
@@ -85,10 +85,10 @@ namespace Host
                     Fingers(new[] { new Vector2(n[0], n[1]) }, new Vector2(n[2] - n[0], n[3] - n[1]));
                     break;
                 case "pinch":
-                    Fingers(new[] { new Vector2(centre.x - 100, centre.y), new Vector2(centre.x + 100, centre.y) }, new Vector2(-n[0] / 2, 0), new Vector2(n[0] / 2, 0));
+                    Fingers(twoFingers, new Vector2(-n[0] / 2, 0), new Vector2(n[0] / 2, 0));
                     break;
                 case "pan":
-                    Fingers(new[] { new Vector2(centre.x - 100, centre.y), new Vector2(centre.x + 100, centre.y) }, new Vector2(n[0], n[1]), new Vector2(n[0], n[1]));
+                    Fingers(twoFingers, new Vector2(n[0], n[1]), new Vector2(n[0], n[1]));
                     break;
                 case "show":
                     Console.Write(Engine.ScreenText());
@@ -113,8 +113,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The mouse is pressed at from, moved to to a little each frame and released; one more frame
-        /// then shows what that did.
+        /// The mouse is pressed at one point, moved a little each frame to the other and released; one
+        /// more frame then shows what that did.
         /// </summary>
         private static void Mouse(Vector2 from, Vector2 to)
         {

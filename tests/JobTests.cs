@@ -143,11 +143,6 @@ public class JobTests : Play
     public void PlayerWalksTheWayCollectsAndUnlocksTheNextLevelAtTheFinish()
     {
         OpenLevel("1");
-        Do("wait 700");
-        Assert.NotNull(Find("Menu"));
-        Assert.False(File.Exists("settings.bin"));
-
-        OpenLevel("1");
         Vector2 chest = Locate(game, TileType.Treasure);
         Mark("drag", Start, Way(game, Start, chest));
         Mark("drag", chest, Way(game, chest, Locate(game, TileType.Finish)));

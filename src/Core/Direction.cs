@@ -1,4 +1,5 @@
 using System;
+using System.Numerics;
 
 namespace Core
 {
@@ -21,12 +22,7 @@ namespace Core
     {
         public static int Count(this Direction direction)
         {
-            int count = 0;
-            for (int bits = (int)direction; bits != 0; bits >>= 1)
-            {
-                count += bits & 1;
-            }
-            return count;
+            return BitOperations.PopCount((uint)direction);
         }
 
         /// <summary>True when the sides set are exactly Left and Right, or Up and Down.</summary>

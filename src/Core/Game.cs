@@ -155,7 +155,7 @@ namespace Core
             }
 
             HashSet<Tile> visited = new HashSet<Tile> { tiles[0, 0] };
-            Stack<Tile> path = new Stack<Tile>(visited);
+            Stack<Tile> path = new Stack<Tile>(new[] { tiles[0, 0] });
             while (path.Count > 0)
             {
                 Tile tile = path.Peek();
