@@ -142,48 +142,46 @@ public class MenuMain : MonoBehaviour
 
                 break;
             case "Normal Mode":
-                // These submenus use Screen sizes inside the scaled matrix, so on screens other
-                // than 1920 by 1080 they are scaled twice.
-                if (GUI.Button(new Rect(Screen.width / 2 - 97, Screen.height * 0.5f, 194, 61), new GUIContent("Select Level", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth / 2 - 97, sHeight * 0.5f, 194, 61), new GUIContent("Select Level", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                     mainMenuName = "Select Level";
                 }
-                if (GUI.Button(new Rect(Screen.width / 2 - 97, Screen.height * 0.7f, 194, 61), new GUIContent("Blabla", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth / 2 - 97, sHeight * 0.7f, 194, 61), new GUIContent("Blabla", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                 }
-                if (GUI.Button(new Rect(Screen.width * 0.8f, Screen.height * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth * 0.8f, sHeight * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                     mainMenuName = "Main";
                 }
                 break;
             case "Dark Mode":
-                if (GUI.Button(new Rect(Screen.width / 2 - 97, Screen.height * 0.5f, 194, 61), new GUIContent("Select Level", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth / 2 - 97, sHeight * 0.5f, 194, 61), new GUIContent("Select Level", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                 }
-                if (GUI.Button(new Rect(Screen.width / 2 - 97, Screen.height * 0.7f, 194, 61), new GUIContent("Blabla", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth / 2 - 97, sHeight * 0.7f, 194, 61), new GUIContent("Blabla", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                 }
-                if (GUI.Button(new Rect(Screen.width * 0.8f, Screen.height * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth * 0.8f, sHeight * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                     mainMenuName = "Main";
                 }
                 break;
             case "Endless Mode":
-                if (GUI.Button(new Rect(Screen.width / 2 - 97, Screen.height * 0.5f, 194, 61), new GUIContent("Select Level", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth / 2 - 97, sHeight * 0.5f, 194, 61), new GUIContent("Select Level", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                 }
-                if (GUI.Button(new Rect(Screen.width / 2 - 97, Screen.height * 0.7f, 194, 61), new GUIContent("Blabla", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth / 2 - 97, sHeight * 0.7f, 194, 61), new GUIContent("Blabla", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                 }
-                if (GUI.Button(new Rect(Screen.width * 0.8f, Screen.height * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth * 0.8f, sHeight * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                     mainMenuName = "Main";
@@ -191,11 +189,11 @@ public class MenuMain : MonoBehaviour
                 break;
 
             case "Credit":
-                GUI.BeginGroup(new Rect(Screen.width / 2 - 562 / 2, Screen.height * 0.4f + 50, 562, 462));
+                GUI.BeginGroup(new Rect(sWidth / 2 - 562 / 2, sHeight * 0.4f + 50, 562, 462));
                 GUI.DrawTexture(new Rect(0, 0, 562, 400), creditTexture);
                 GUI.Label(new Rect(0, 0, 562, 400), creditText, style2);
                 GUI.EndGroup();
-                if (GUI.Button(new Rect(Screen.width * 0.8f, Screen.height * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
+                if (GUI.Button(new Rect(sWidth * 0.8f, sHeight * 0.9f, 194f, 61f), new GUIContent("Back", "playHoverSound"), style))
                 {
                     GetComponent<AudioSource>().PlayOneShot(buttonSound);
                     mainMenuName = "Main";
@@ -216,7 +214,7 @@ public class MenuMain : MonoBehaviour
                 {
                     // Wraps to a new row once the left edge of the next button would reach the
                     // screen width; each button takes 65 units including its gap.
-                    if (buttonEdgeOffset * 2 + buttonSize * column + buttonEdgeOffset * column >= Screen.width)
+                    if (buttonEdgeOffset * 2 + buttonSize * column + buttonEdgeOffset * column >= sWidth)
                     {
                         row++;
                         column = 0;

@@ -324,8 +324,8 @@ public class Test : MonoBehaviour
                 }
             }
             // The timer only rises until it reaches 10 and is reset only in Reset. After the first
-            // 10 seconds, and whenever the game is finished, the player advances a waypoint every
-            // frame.
+            // 10 seconds, and whenever the game is finished, the player moves one step towards the
+            // next waypoint every frame.
             if (timer >= 10 || game.Finished)
             {
                 game.MoveToNextWaypoint();

@@ -91,7 +91,7 @@ public class TouchInput : MonoBehaviour
                         camera.orthographicSize += deltaMagnitudeDiff * orthoZoomSpeed;
 
                         // Keep the orthographic size between 3 and 20.
-                        float zoom = Mathf.Max(camera.orthographicSize + deltaMagnitudeDiff * orthoZoomSpeed, 3.0f);
+                        float zoom = Mathf.Max(camera.orthographicSize, 3.0f);
                         zoom = System.Math.Min(zoom, 20.0f);
                         camera.orthographicSize = zoom;
                     }

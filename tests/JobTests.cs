@@ -55,6 +55,15 @@ public class JobTests : Play
         Click("Back");
         Assert.NotNull(Drawn("Normal Mode 2"));
         Assert.NotNull(Drawn("Exit"));
+
+        // On a smaller screen the submenu is scaled once, like the main menu.
+        Screen.width = 1280;
+        Screen.height = 720;
+        Do("wait 1");
+        Click("Normal Mode 2");
+        Rect select = Drawn("Select Level").rect;
+        Assert.Equal(640, select.x + select.width / 2, 3);
+        Assert.Equal(360, select.y, 3);
     }
 
     [Fact]

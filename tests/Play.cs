@@ -25,6 +25,8 @@ public abstract class Play : IDisposable
     {
         File.Delete("settings.bin");
         Engine.QuitRequested = false;
+        Screen.width = 1920;
+        Screen.height = 1080;
         // The menu opens on Main, as it does when the program starts.
         typeof(MenuMain).GetField("mainMenuName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "Main");
         Program.Start();
