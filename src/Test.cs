@@ -142,9 +142,9 @@ public class Test : MonoBehaviour
                 go.transform.position = new Vector3(i, j, 50);
                 go.transform.localScale = new Vector3(scale, scale, scale);
                 go.transform.parent = parent.transform;
-                go.name = ((Direction)game.GetTile(i, j).Directions) + " " + i + " " + j + " " + game.GetTile(i, j).Location;
+                go.name = game.GetTile(i, j).Directions + " " + i + " " + j + " " + game.GetTile(i, j).Location;
 
-                Direction dir = (Direction)game.GetTile(i, j).Directions;
+                Direction dir = game.GetTile(i, j).Directions;
                 int rotation = GetRotation(dir);
                 Sprite texture = GetTexture(dir, game.GetTile(i, j).Flag);
 
@@ -212,7 +212,7 @@ public class Test : MonoBehaviour
     {
         // Only the sprite is swapped. The rotation set when the tile was built stays.
         SpriteRenderer renderer = tiles[tci.Location.X, tci.Location.Y].GetComponent<SpriteRenderer>();
-        renderer.sprite = GetTexture((Direction)tci.Directions, (TileFlag)tci.Flag);
+        renderer.sprite = GetTexture(tci.Directions, tci.Flag);
     }
 
     /// <summary>
@@ -243,9 +243,9 @@ public class Test : MonoBehaviour
                 go.transform.position = new Vector3(x, y, 50);
                 go.transform.localScale = new Vector3(scale, scale, scale);
                 go.transform.parent = parent.transform;
-                go.name = ((Direction)tile.Directions) + " " + x + " " + y + " " + tile.Location;
+                go.name = tile.Directions + " " + x + " " + y + " " + tile.Location;
 
-                Direction dir = (Direction)tile.Directions;
+                Direction dir = tile.Directions;
                 int rotation = GetRotation(dir);
                 Sprite texture = GetTexture(dir, tile.Flag);
 
@@ -381,7 +381,7 @@ public class Test : MonoBehaviour
     {
         // The key is the number of open sides, except that two non-opposite sides use key 5. Keys
         // match LoadTileSprites: 1 deadend, 2 2side, 3 2corner, 4 4corner, 5 corner.
-        int count = (int)direction.Count();
+        int count = direction.Count();
         if (count == 2 && !direction.Opposites())
         {
             count = 5;

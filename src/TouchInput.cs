@@ -75,10 +75,10 @@ public class TouchInput : MonoBehaviour
                     Vector2 touchOnePrevPos = touchOne.position - touchOne.deltaPosition;
 
                     // Find the magnitude of the vector (the distance) between the touches in each frame.
-                    float prevTouchDeltaMag = ((Vector2)(touchZeroPrevPos - touchOnePrevPos)).magnitude;
+                    float prevTouchDeltaMag = (touchZeroPrevPos - touchOnePrevPos).magnitude;
 
                     // Find the magnitude of the vector (the distance) between the touches in each frame.
-                    float touchDeltaMag = ((Vector2)(touchZero.position - touchOne.position)).magnitude;
+                    float touchDeltaMag = (touchZero.position - touchOne.position).magnitude;
 
                     // Find the difference in the distances between each frame.
                     float deltaMagnitudeDiff = prevTouchDeltaMag - touchDeltaMag;
