@@ -18,10 +18,10 @@ public class Test : MonoBehaviour
     private float timer;
 
     public float speed;
-    private System.Collections.Generic.List<UnityEngine.GameObject> treasures;
-    private UnityEngine.GameObject finish;
-    private UnityEngine.GameObject start;
-    private UnityEngine.GameObject player;
+    private List<GameObject> treasures;
+    private GameObject finish;
+    private GameObject start;
+    private GameObject player;
     private string log = "";
     private Vector2 startPosition;
     private bool dragMouse = false;
@@ -35,10 +35,10 @@ public class Test : MonoBehaviour
     private float pixelsToUnit;
     private float scale;
 
-    private Dictionary<int, UnityEngine.Sprite> floorSprites;
-    private Dictionary<int, UnityEngine.Sprite> currentSprites;
-    private Dictionary<int, UnityEngine.Sprite> markedSprites;
-    private Dictionary<int, UnityEngine.Sprite> walkedSprites;
+    private Dictionary<int, Sprite> floorSprites;
+    private Dictionary<int, Sprite> currentSprites;
+    private Dictionary<int, Sprite> markedSprites;
+    private Dictionary<int, Sprite> walkedSprites;
 
     private int waypoint;
     private Action<Sprite> test;
