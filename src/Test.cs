@@ -149,11 +149,9 @@ public class Test : MonoBehaviour
                 Sprite texture = GetTexture(dir, game.GetTile(i, j).Flag);
 
                 SpriteRenderer renderer = go.AddComponent<SpriteRenderer>();
+                if (texture != null && renderer != null)
                 {
-                    if (texture != null && renderer != null)
-                    {
-                        renderer.sprite = texture;
-                    }
+                    renderer.sprite = texture;
                 }
 
 
@@ -237,29 +235,23 @@ public class Test : MonoBehaviour
             }
             tiles = newArray;
         }
+        GameObject go = new GameObject();
+        go.transform.position = new Vector3(x, y, 50);
+        go.transform.localScale = new Vector3(scale, scale, scale);
+        go.transform.parent = parent.transform;
+        go.name = tile.Directions + " " + x + " " + y + " " + tile.Location;
+
+        Direction dir = tile.Directions;
+        int rotation = GetRotation(dir);
+        Sprite texture = GetTexture(dir, tile.Flag);
+
+        SpriteRenderer renderer = go.AddComponent<SpriteRenderer>();
+        if (texture != null && renderer != null)
         {
-            {
-                GameObject go = new GameObject();
-                go.transform.position = new Vector3(x, y, 50);
-                go.transform.localScale = new Vector3(scale, scale, scale);
-                go.transform.parent = parent.transform;
-                go.name = tile.Directions + " " + x + " " + y + " " + tile.Location;
-
-                Direction dir = tile.Directions;
-                int rotation = GetRotation(dir);
-                Sprite texture = GetTexture(dir, tile.Flag);
-
-                SpriteRenderer renderer = go.AddComponent<SpriteRenderer>();
-                {
-                    if (texture != null && renderer != null)
-                    {
-                        renderer.sprite = texture;
-                    }
-                }
-                go.transform.Rotate(Vector3.back, rotation);
-                tiles[x, y] = go;
-            }
+            renderer.sprite = texture;
         }
+        go.transform.Rotate(Vector3.back, rotation);
+        tiles[x, y] = go;
     }
 
     void Update()
