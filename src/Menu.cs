@@ -54,10 +54,10 @@ public class Menu : MonoBehaviour
         textNode.fontSize = 50;
         // The text centre is half a texture right of and below bounds.x and bounds.y; y is flipped
         // because pixelOffset counts from the bottom.
-        Vector2 bt = new Vector2();
-        bt.x = bounds.x + texture.width / 2;
-        bt.y = Screen.height - bounds.y - texture.height / 2;
-        textNode.pixelOffset = bt;
+        Vector2 textOffset = new Vector2();
+        textOffset.x = bounds.x + texture.width / 2;
+        textOffset.y = Screen.height - bounds.y - texture.height / 2;
+        textNode.pixelOffset = textOffset;
         #endregion
 
         #region texture

@@ -146,12 +146,12 @@ public class Test : MonoBehaviour
 
                 Direction dir = game.GetTile(i, j).Directions;
                 int rotation = GetRotation(dir);
-                Sprite texture = GetTexture(dir, game.GetTile(i, j).Flag);
+                Sprite sprite = GetSprite(dir, game.GetTile(i, j).Flag);
 
                 SpriteRenderer renderer = go.AddComponent<SpriteRenderer>();
-                if (texture != null && renderer != null)
+                if (sprite != null && renderer != null)
                 {
-                    renderer.sprite = texture;
+                    renderer.sprite = sprite;
                 }
 
 
@@ -210,7 +210,7 @@ public class Test : MonoBehaviour
     {
         // Only the sprite is swapped. The rotation set when the tile was built stays.
         SpriteRenderer renderer = tiles[tci.Location.X, tci.Location.Y].GetComponent<SpriteRenderer>();
-        renderer.sprite = GetTexture(tci.Directions, tci.Flag);
+        renderer.sprite = GetSprite(tci.Directions, tci.Flag);
     }
 
     /// <summary>
@@ -243,12 +243,12 @@ public class Test : MonoBehaviour
 
         Direction dir = tile.Directions;
         int rotation = GetRotation(dir);
-        Sprite texture = GetTexture(dir, tile.Flag);
+        Sprite sprite = GetSprite(dir, tile.Flag);
 
         SpriteRenderer renderer = go.AddComponent<SpriteRenderer>();
-        if (texture != null && renderer != null)
+        if (sprite != null && renderer != null)
         {
-            renderer.sprite = texture;
+            renderer.sprite = sprite;
         }
         go.transform.Rotate(Vector3.back, rotation);
         tiles[x, y] = go;
@@ -369,7 +369,7 @@ public class Test : MonoBehaviour
         timer = 0;
     }
 
-    private Sprite GetTexture(Direction direction, TileFlag flag)
+    private Sprite GetSprite(Direction direction, TileFlag flag)
     {
         // The key is the number of open sides, except that two non-opposite sides use key 5. Keys
         // match LoadTileSprites: 1 deadend, 2 2side, 3 2corner, 4 4corner, 5 corner.
